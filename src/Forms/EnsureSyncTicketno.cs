@@ -182,12 +182,9 @@ where t.syncState<>1 and SUBSTRING(t.xsdh,1,2)<>'RS' and SUBSTRING(t.xsdh,1,2)<>
         /// </summary>
         protected void ResultRefresh(string txt)
         {
-            // The label is set through Invoke from a worker task, so the update reaches the UI
-            // thread whenever it next pumps messages.
-            Task.Factory.StartNew(() =>
-            {
-                this.Invoke(new MethodInvoker(() => { label1.Text = txt; }));
-            });
+            // The label is set through BeginInvoke, which queues the updates in the order they are
+            // made, so each reaches the UI thread whenever it next pumps messages.
+            this.BeginInvoke(new MethodInvoker(() => { label1.Text = txt; }));
         }
 
         /// <summary>
