@@ -1,6 +1,5 @@
 // Stand-in for XFrame.Win of the XFrame framework: the base form and the input/output property
 // extender that the designer code of src/ calls.
-using System.Collections.Generic;
 using System.Windows.Forms;
 using XFrame.Win.Controls;
 
@@ -12,11 +11,9 @@ namespace XFrame.Win.Controls
 
     public class IOPropertyProvider
     {
-        private readonly Dictionary<Control, IOProperty> _properties = new Dictionary<Control, IOProperty>();
-
+        // No member of IOProperty is read here, so nothing is kept.
         public void SetIOProperty(Control control, IOProperty property)
         {
-            _properties[control] = property;
         }
     }
 }
