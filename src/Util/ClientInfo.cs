@@ -95,13 +95,13 @@ namespace BarCode.Util
         {
             try
             {
-                // 优先：从 SMBIOS Type 4 结构 offset 16 处读取 8 字节
+                // 优先：从 SMBIOS Type 4 结构 offset 8 (Processor ID) 处读取 8 字节
                 byte[] smbios = GetSmbiosTable();
                 if (smbios != null)
                 {
-                    // Reads 8 raw bytes at offset 16 of the type 4 structure and returns them as
+                    // Reads 8 raw bytes at offset 8 of the type 4 structure and returns them as
                     // 16 lowercase hex characters.
-                    string cpuid = ParseProcessorIdFromSmbios(smbios, 4, 16, 8);
+                    string cpuid = ParseProcessorIdFromSmbios(smbios, 4, 8, 8);
                     if (!string.IsNullOrEmpty(cpuid))
                         return cpuid;
                 }
@@ -133,9 +133,11 @@ namespace BarCode.Util
                     PhysicalAddress mac = adapter.GetPhysicalAddress();
                     byte[] macBytes = mac.GetAddressBytes();
 
-                    // The first adapter wins, so which adapter is used depends on the order the
-                    // system enumerates them in.
-                    if (macBytes != null)
+                    // The first adapter that is up, is no tunnel and has a nonzero address wins, so
+                    // which adapter is used depends on the order the system enumerates them in.
+                    if (macBytes != null && Array.Exists(macBytes, b => b != 0)
+                        && adapter.OperationalStatus == OperationalStatus.Up
+                        && adapter.NetworkInterfaceType != NetworkInterfaceType.Tunnel)
                     {
                         string macAdd = BitConverter.ToString(macBytes).Trim();
                         if (!string.IsNullOrEmpty(macAdd))
@@ -250,7 +252,8 @@ namespace BarCode.Util
         {
             if (table == null || table.Length < 4) return null;
 
-            int pos = 0;
+            // The buffer starts with the 8-byte RawSMBIOSData header; the structures follow it.
+            int pos = 8;
             // Each structure needs at least its 4-byte header: type, length and handle.
             while (pos + 4 < table.Length)
             {
@@ -346,7 +349,7 @@ namespace BarCode.Util
         private string ParseProcessorIdFromSmbios(byte[] table, byte typeWanted, int offsetInStruct, int lengthBytes)
         {
             if (table == null || table.Length < 4) return null;
-            int pos = 0;
+            int pos = 8; // after the 8-byte RawSMBIOSData header
             while (pos + 4 < table.Length)
             {
                 byte type = table[pos];

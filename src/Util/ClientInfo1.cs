@@ -28,7 +28,7 @@ namespace BarCode.Util
 
             foreach (ManagementObject obj in results)
             {
-                return obj["SerialNumber"].ToString(); // 获取主板序列号
+                return obj["SerialNumber"]?.ToString() ?? string.Empty; // 获取主板序列号
             }
 
             return string.Empty;  // 如果获取不到返回空字符串
@@ -47,7 +47,7 @@ namespace BarCode.Util
 
             foreach (ManagementObject obj in results)
             {
-                return obj["ProcessorId"].ToString();  // 获取处理器ID
+                return obj["ProcessorId"]?.ToString() ?? string.Empty;  // 获取处理器ID
             }
 
             return string.Empty;  // 如果获取不到返回空字符串
@@ -61,8 +61,8 @@ namespace BarCode.Util
         {
             try
             {
-                // Interfaces are taken in enumeration order with no filter, so loopback or down
-                // adapters may be chosen. The dash-separated form, e.g. "00-1A-2B-3C-4D-5E",
+                // Interfaces are taken in enumeration order; only one that is up, is no tunnel and
+                // has a nonzero address counts. The dash-separated form, e.g. "00-1A-2B-3C-4D-5E",
                 // differs from CrossPlatformClientInfo.GetMACAddress.
                 NetworkInterface[] interfaces = NetworkInterface.GetAllNetworkInterfaces();
 
@@ -70,7 +70,9 @@ namespace BarCode.Util
                 {
                     // 获取网络接口的物理地址（MAC地址）
                     var macAddressBytes = networkInterface.GetPhysicalAddress().GetAddressBytes();
-                    if (macAddressBytes != null)
+                    if (macAddressBytes != null && Array.Exists(macAddressBytes, b => b != 0)
+                        && networkInterface.OperationalStatus == OperationalStatus.Up
+                        && networkInterface.NetworkInterfaceType != NetworkInterfaceType.Tunnel)
                     {
                         // 转换MAC地址为字符串格式
                         string macAddress = BitConverter.ToString(macAddressBytes).Trim();

@@ -1,6 +1,6 @@
 // Stand-in for WMI (System.Management's searcher), which Mono leaves unimplemented: it answers
 // "SELECT <Property> FROM <Class>" with one instance whose value is the environment variable
-// WMI_<Class>_<Property>, and with no instance when that is unset.
+// WMI_<Class>_<Property>, or null when that is unset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,10 +25,7 @@ namespace System.Management
             {
                 string property = match.Groups[1].Value;
                 string value = Environment.GetEnvironmentVariable("WMI_" + match.Groups[2].Value + "_" + property);
-                if (value != null)
-                {
-                    objects.Add(new ManagementObject(property, value));
-                }
+                objects.Add(new ManagementObject(property, value));
             }
             return new ManagementObjectCollection(objects);
         }

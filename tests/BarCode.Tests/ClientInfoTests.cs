@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Text;
 using BarCode.Util;
@@ -20,6 +21,9 @@ namespace BarCode.Tests
         [Fact]
         public void ClientInfo1HashesMainboardAndCpuFromWmi()
         {
+            // A machine whose board serial and processor id are null, as on many virtual machines.
+            Assert.Equal(Hash(MD5.Create(), "-"), new ClientInfo1().GenerateMachineId());
+
             Environment.SetEnvironmentVariable("WMI_Win32_BaseBoard_SerialNumber", "BOARD-1");
             Environment.SetEnvironmentVariable("WMI_Win32_Processor_ProcessorId", "CPU-1");
             try
@@ -51,6 +55,9 @@ namespace BarCode.Tests
             Assert.Equal("", info.GetMainboardSerial());
             Assert.Equal("", info.GetCpuId());
             string mac = info.GetMacAddress();
+            // Only an adapter that is up, with a nonzero address, counts.
+            Assert.True(mac == "" || NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up
+                && BitConverter.ToString(n.GetPhysicalAddress().GetAddressBytes()) == mac && mac.Any(c => c != '0' && c != '-')));
 
             Assert.Equal(Hash(MD5.Create(), mac != "" ? mac : Environment.MachineName), info.GenerateMachineId());
         }
