@@ -63,7 +63,7 @@ namespace BarCode.Util
                 {
                     // Type 2 is the baseboard structure, and the byte at offset 7 is a string
                     // index, not the text itself.
-                    string serial = ParseSmbiosStringField(smbios, (byte)2, 7);
+                    string serial = ParseSmbiosStringField(smbios, 2, 7);
                     if (!string.IsNullOrEmpty(serial))
                         return serial.Trim();
                 }
@@ -301,20 +301,19 @@ namespace BarCode.Util
                                 int len = si - start;
                                 if (len > 0)
                                 {
-                                    string json = Encoding.ASCII.GetString(table, start, len);
-                                    strings.Add(json);
+                                    string text = Encoding.ASCII.GetString(table, start, len);
+                                    strings.Add(text);
                                 }
                                 // skip the zero
                                 si++;
                             }
 
                             // stringIndex is 1-based index into strings
-                            int idx = stringIndex;
                             // String indexes are 1-based, and 0 means no string, so index 1 maps
                             // to strings[0].
-                            if (idx >= 1 && idx <= strings.Count)
+                            if (stringIndex >= 1 && stringIndex <= strings.Count)
                             {
-                                return strings[idx - 1];
+                                return strings[stringIndex - 1];
                             }
                         }
                     }
