@@ -257,9 +257,7 @@ namespace BarCode.Util
                 byte[] hashBytes = sha256Hash.ComputeHash(Encoding.UTF8.GetBytes(combinedInfo));
                 
                 // 将字节数组转换为十六进制字符串
-                string hashString = BitConverter.ToString(hashBytes).Replace("-", "").ToLowerInvariant();
-                
-                return hashString;
+                return BitConverter.ToString(hashBytes).Replace("-", "").ToLowerInvariant();
             }
         }
         
