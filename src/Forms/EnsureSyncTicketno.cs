@@ -9,7 +9,6 @@ using XFrame.Win.Forms;
 using XFrame.Json;
 using Zenberex.BelreMex.Contract.Data;
 using XFrame.DB;
-using System.Threading.Tasks;
 
 namespace BarCode.Forms
 {
@@ -107,9 +106,8 @@ where t.syncState<>1 and SUBSTRING(t.xsdh,1,2)<>'RS' and SUBSTRING(t.xsdh,1,2)<>
             Rcount = dt.Rows.Count;
             // Rounds up so a partial last batch is still sent, e.g. 45 rows / 20 = 2.25, which
             // gives 3 batches of 20, 20 and 5.
-            double a = (double)this.Rcount / onceNum;
             //取大于或等于指定表达式的最小整数。 
-            btime = (int)Math.Ceiling(a);
+            btime = (int)Math.Ceiling((double)this.Rcount / onceNum);
             this.progressBar1.Maximum = this.Rcount;
             try
             {
